@@ -1549,13 +1549,13 @@ namespace BrariNor
                     poser.mode = WitchPoser.Mode.Sit; poser.agitation = s - 1; break;  // 앉아서 흐느낌
                 case WitchAI.STARE: poser.mode = WitchPoser.Mode.Stare; break;
                 case WitchAI.RAGE:
-                case WitchAI.CHASE: poser.mode = stateT < RoarDur(s) ? WitchPoser.Mode.Roar : WitchPoser.Mode.Run; break;
+                case WitchAI.CHASE: poser.mode = stateT < RoarDur(s) ? WitchPoser.Mode.Scream : WitchPoser.Mode.Move; break;
                 case WitchAI.PINNED:
                     // Pin phases: stare while holding, roar, stare again, then attack once stateT
                     // reaches PinAttackAt.
                     poser.mode = stateT < Cfg.PinHoldTime.Value ? WitchPoser.Mode.Stare
-                        : stateT < Cfg.PinHoldTime.Value + Cfg.PinRoarTime.Value ? WitchPoser.Mode.Roar
-                        : stateT < PinAttackAt ? WitchPoser.Mode.Stare : WitchPoser.Mode.Attack; break;
+                        : stateT < Cfg.PinHoldTime.Value + Cfg.PinRoarTime.Value ? WitchPoser.Mode.Scream
+                        : stateT < PinAttackAt ? WitchPoser.Mode.Stare : WitchPoser.Mode.Maul; break;
                 default: poser.mode = WitchPoser.Mode.Move; break;
             }
         }

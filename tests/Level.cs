@@ -62,12 +62,18 @@ class Level
         return Enemies.Registered.SingleOrDefault();
     }
 
-    /// <summary>Spawns the Witch at the origin and runs her through settling to sitting calm.</summary>
-    public WitchAI SpawnSitting()
+    /// <summary>Spawns the registered Witch at the origin, as the host does.</summary>
+    public WitchAI Spawn()
     {
         var obj = UnityEngine.Object.Instantiate(Load().enemy.enemyPrefab, Vector3.zero, Quaternion.identity);
         obj.SetActive(true);
-        var w = obj.GetComponent<WitchAI>();
+        return obj.GetComponent<WitchAI>();
+    }
+
+    /// <summary>Spawns the Witch and runs her through settling to sitting calm.</summary>
+    public WitchAI SpawnSitting()
+    {
+        var w = Spawn();
         RunUntil(() => State(w) == "SitCalm", 4f);
         return w;
     }

@@ -13,9 +13,7 @@ public class WitchTests
     [Fact]
     public void SheSettlesThenSitsCalm()
     {
-        var obj = UnityEngine.Object.Instantiate(level.Load().enemy.enemyPrefab, Vector3.zero, Quaternion.identity);
-        obj.SetActive(true);
-        var w = obj.GetComponent<WitchAI>();
+        var w = level.Spawn();
         Level.Run(2.7f);
         Assert.Equal("Settling", Level.State(w));
         Level.Run(0.4f);

@@ -75,7 +75,7 @@ namespace BrariNor
         private readonly Dictionary<ulong, float> lastNoiseAt = new Dictionary<ulong, float>();
         /// <summary>
         /// Running stimulus each player has added, uncapped even past 100; TopContributor reads it
-        /// and SitDown or an empty gauge clears it.
+        /// and SitDown, an empty gauge or a change of owner clears it.
         /// </summary>
         private readonly Dictionary<ulong, float> contribution = new Dictionary<ulong, float>();
         /// <summary>
@@ -406,12 +406,16 @@ namespace BrariNor
             bool stunned = stunNormalizedTimer > 0f;
 
             // First AI tick after gaining ownership: the old owner's stimulus is not synced, so it
-            // is rebuilt from the state. Example: state 13 (GAUGE0 + 5) gives 30.
+            // is rebuilt from the state. Example: state 13 (GAUGE0 + 5) gives 30. Per-player
+            // tallies left from an earlier ownership of this client are stale, so they start fresh.
             if (!ownedLast)
             {
                 // 주인이 바뀌었다 — 게이지를 현재 상태에서 복원
                 stimulus = IsGauge(currentBehaviourStateIndex) ? GaugeOf(currentBehaviourStateIndex) : 0f;
                 calmTimer = 0f;
+                contribution.Clear();
+                touchTime.Clear();
+                lastPos.Clear();
             }
             ownedLast = true;
 

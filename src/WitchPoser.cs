@@ -115,6 +115,7 @@ namespace BrariNor
         private readonly List<TrailRenderer> trails = new List<TrailRenderer>();
         private Transform[] glows;
         private Material glowMat;
+        private Texture2D glowTex;
         private Material trailMat;
 
         [NonSerialized] public float modelScale = 1.35f;
@@ -276,7 +277,7 @@ namespace BrariNor
                 Shader hdUnlit = Shader.Find("HDRP/Unlit");
                 if (hdUnlit == null) return;
                 glowMat = new Material(hdUnlit);
-                var tex = new Texture2D(64, 64, TextureFormat.RGBA32, false);
+                var tex = glowTex = new Texture2D(64, 64, TextureFormat.RGBA32, false);
                 for (int y = 0; y < 64; y++)
                 for (int x = 0; x < 64; x++)
                 {
@@ -324,13 +325,14 @@ namespace BrariNor
         }
 
         /// <summary>
-        /// Releases the materials made at runtime, which the renderers reference only through
-        /// sharedMaterial.
+        /// Releases the materials and the glow texture made at runtime, which the renderers
+        /// reference only through sharedMaterial.
         /// </summary>
         void OnDestroy()
         {
             if (eyeMat != null) Destroy(eyeMat);
             if (glowMat != null) Destroy(glowMat);
+            if (glowTex != null) Destroy(glowTex);
             if (trailMat != null) Destroy(trailMat);
         }
 
@@ -1214,8 +1216,9 @@ namespace BrariNor
                 Transform g = glows[i];
                 bool show = vis && cam != null;
                 Vector3 ep = eyes[i].position;
-                // Hides a glow when level geometry lies between the camera and the eye.
-                if (show && Physics.Linecast(cam.transform.position, ep,
+                // Hides a glow when level geometry lies between the camera and the eye; without
+                // the round there is no level mask, so the glow is not occluded.
+                if (show && StartOfRound.Instance != null && Physics.Linecast(cam.transform.position, ep,
                                              StartOfRound.Instance.collidersAndRoomMaskAndDefault,
                                              QueryTriggerInteraction.Ignore)) show = false;
                 if (g.gameObject.activeSelf != show) g.gameObject.SetActive(show);

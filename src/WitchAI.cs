@@ -455,7 +455,7 @@ namespace BrariNor
             {
                 case SETTLING:
                     // 잠시 뒤 제자리에 앉는다
-                    if (stateT >= 2.8f) SitDown(0f);
+                    if (stateT >= WitchPoser.CrawlTime) SitDown(0f);
                     break;
                 case RAGE:
                 case CHASE:

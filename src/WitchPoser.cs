@@ -165,7 +165,7 @@ namespace BrariNor
             index.TryGetValue("Head", out headIdx);
             if (!index.ContainsKey("Head")) headIdx = -1;
             // Random start in the cycle, so separate instances do not sob in step.
-            cryT = UnityEngine.Random.Range(0f, 16f);
+            cryT = UnityEngine.Random.Range(0f, WitchPoseData.CYCLE_LEN);
             SetPose(WitchPoseData.CRY_IDLE);
             // Snapping cur to the first pose avoids a first-frame blend from the identity (rest)
             // pose.
@@ -406,7 +406,7 @@ namespace BrariNor
             TurnYawTo(0f, 2f * dt);
             // Agitation speeds the cycle (1.5 times at level 2), and the modulo wraps it every 16
             // s.
-            cryT = (cryT + dt * (1f + agitation * 0.25f)) % 16.0f;
+            cryT = (cryT + dt * (1f + agitation * 0.25f)) % WitchPoseData.CYCLE_LEN;
 
             // Keyframed cry activity sits on top of the subtle idle background.
             var k0 = WitchPoseData.CYCLE[0];

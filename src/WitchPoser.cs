@@ -1032,7 +1032,7 @@ namespace BrariNor
 
                 // For example, t 1.1 gives step 2, smooth 0, travel ≈ 0.58 and a hip Z offset of
                 // about -0.46.
-                float travel = (v + smooth) / 3.4545453f;
+                float travel = (v + smooth) / (1.9f / 0.55f);
                 Add("Spine",  new Vector3(Nz(t, 90f) * 4f, Nz(t, 91f) * 6f, Nz(t, 92f) * 5f));
                 Add("Spine1", new Vector3(0,               Nz(t, 93f) * 5f, 0));
                 Add("Neck",   new Vector3(Nz(t, 94f) * 6f, Nz(t, 95f) * 10f, Nz(t, 96f) * 8f));

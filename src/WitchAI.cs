@@ -496,9 +496,9 @@ namespace BrariNor
                     // 추격 시작 시 한 번 대상 쪽으로 몸을 돌린다
                     if (lungeTimer == 0f)
                     {
-                        Vector3 davt = rageTarget.transform.position - transform.position;
-                        davt.y = 0f;
-                        if (davt.sqrMagnitude > 0.01f) transform.rotation = Quaternion.LookRotation(davt);
+                        Vector3 toTarget = rageTarget.transform.position - transform.position;
+                        toTarget.y = 0f;
+                        if (toTarget.sqrMagnitude > 0.01f) transform.rotation = Quaternion.LookRotation(toTarget);
                     }
                     lungeTimer += dt;
                     chaseTimer += dt;
@@ -1466,10 +1466,10 @@ namespace BrariNor
             bool allow = s >= SETTLING && s <= SIT_AGITATED;
             // Music loudness as a share of its configured maximum. Example: 0.5 gives a sob target
             // of 1 - 0.8 = 0.2, and from 0.625 up the sobs go silent.
-            float levels = musicSource != null && Cfg.MusicVolume.Value > 0f
+            float musicLevel = musicSource != null && Cfg.MusicVolume.Value > 0f
                 ? Mathf.Clamp01(musicSource.volume / Cfg.MusicVolume.Value) : 0f;
             // 음악이 클수록 흐느낌을 낮춤
-            float target = allow ? 1f - Mathf.Clamp01(levels * 1.6f) : 0f;
+            float target = allow ? 1f - Mathf.Clamp01(musicLevel * 1.6f) : 0f;
 
             // Fades toward the target at 2 volume units per second.
             sobSource.volume = Mathf.MoveTowards(sobSource.volume, target, dt * 2f);

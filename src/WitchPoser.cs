@@ -1021,18 +1021,18 @@ namespace BrariNor
             if (t < 1.9f)
             {
                 // crawl forward into place
-                float time = t / 0.55f;
-                int v = Mathf.FloorToInt(time);
-                float w = time - v;
+                float steps = t / 0.55f;
+                int step = Mathf.FloorToInt(steps);
+                float w = steps - step;
                 float smooth = w * w * (3f - 2f * w);
-                WitchPoseData.WPose a = (v & 1) == 0 ? WitchPoseData.CRAWL_A : WitchPoseData.CRAWL_B;
-                WitchPoseData.WPose b = (v & 1) == 0 ? WitchPoseData.CRAWL_B : WitchPoseData.CRAWL_A;
+                WitchPoseData.WPose a = (step & 1) == 0 ? WitchPoseData.CRAWL_A : WitchPoseData.CRAWL_B;
+                WitchPoseData.WPose b = (step & 1) == 0 ? WitchPoseData.CRAWL_B : WitchPoseData.CRAWL_A;
                 for (int i = 0; i < target.Length; i++)
                     target[i] = Quaternion.Slerp(E(a.b, i), E(b.b, i), smooth);
 
                 // For example, t 1.1 gives step 2, smooth 0, travel ≈ 0.58 and a hip Z offset of
                 // about -0.46.
-                float travel = (v + smooth) / (1.9f / 0.55f);
+                float travel = (step + smooth) / (1.9f / 0.55f);
                 Add("Spine",  new Vector3(Nz(t, 90f) * 4f, Nz(t, 91f) * 6f, Nz(t, 92f) * 5f));
                 Add("Spine1", new Vector3(0,               Nz(t, 93f) * 5f, 0));
                 Add("Neck",   new Vector3(Nz(t, 94f) * 6f, Nz(t, 95f) * 10f, Nz(t, 96f) * 8f));
@@ -1120,14 +1120,14 @@ namespace BrariNor
             float mid = 35f * curl;
             float tip = 30f * curl;
             string[] digits = { "Index", "Middle", "Ring", "Pinky" };
-            float[] onto = { -35, -10, 18, 38 };
+            float[] fanAngles = { -35, -10, 18, 38 };
             for (int s = 0; s < 2; s++)
             {
                 string side = s == 0 ? "Left" : "Right";
                 float flip = s == 0 ? 1 : -1;
                 for (int i = 0; i < 4; i++)
                 {
-                    Set(side + "Hand" + digits[i] + "1", new Vector3(onto[i] * spread, 0, flip * 20 * curl));
+                    Set(side + "Hand" + digits[i] + "1", new Vector3(fanAngles[i] * spread, 0, flip * 20 * curl));
                     Set(side + "Hand" + digits[i] + "2", new Vector3(0, 0, flip * mid));
                     Set(side + "Hand" + digits[i] + "3", new Vector3(0, 0, flip * tip));
                 }

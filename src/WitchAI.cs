@@ -687,10 +687,9 @@ namespace BrariNor
                     // range adds nothing beyond WalkRateNear.
                     rate += Mathf.Max(nearRate, walkRate) * wall;
 
-                    float flash;
                     // The flashlight rate is added on top and is not scaled by the wall factor,
                     // since IsShiningAtMe already requires a clear line.
-                    if (IsShiningAtMe(player, eyePos, out flash))
+                    if (IsShiningAtMe(player, eyePos, out _))
                         rate += Cfg.FlashlightRate.Value; // 손전등을 비추면 추가
 
                     if (rate > 0f)
